@@ -76,8 +76,12 @@ public static class Scenes
 
         GameObject deck = AddObject("Deck", null);
         deck.transform.position = new Vector3(-452, -7, 90);
-        BuildCard("below", null).transform.parent = deck.transform;
-        BuildCard("above", null).transform.parent = deck.transform;
+        foreach (string name in new string[] { "below", "above" })
+        {
+            GameObject card = BuildCard(name, null);
+            card.transform.parent = deck.transform;
+            card.transform.position = deck.transform.position;
+        }
 
         GameScript game = AddObject("GameScript", canvas).AddComponent<GameScript>();
         game.networkManager = manager;

@@ -725,7 +725,7 @@ namespace PirraGameController
 		}
 
 		public IEnumerator ShowResultHandle(){
-			int WinPoint = (model.PartyType == GeneralFunctionsAndConstants.SMALL_PARTY ? 11 : 21);
+			int WinPoint = (model.PartyType == GeneralFunctionsAndConstants.BIG_PARTY ? 21 : 11);
 			if(model.FirstPlayerResult.getCurrentPoint() >= WinPoint || model.SecondPlayerResult.getCurrentPoint() >= WinPoint ){
 				state = END_OF_GAME;
 			}else{
@@ -739,7 +739,7 @@ namespace PirraGameController
 			if(playerType==GeneralFunctionsAndConstants.SINGLE||connectionType==GeneralFunctionsAndConstants.SERVER){
 				countDownProcess ();
 			}
-			int WinPoint = (model.PartyType == GeneralFunctionsAndConstants.SMALL_PARTY ? 11 : 21);
+			int WinPoint = (model.PartyType == GeneralFunctionsAndConstants.BIG_PARTY ? 21 : 11);
 			forClubs = (model.FirstPlayerResult.getCurrentPoint()+1 == WinPoint && model.SecondPlayerResult.getCurrentPoint()+1 == WinPoint);
 			RoundNumberOnBoard.text=((model.FirstPlayerResult.PartyList.Count)+1).ToString();
 			state=GAMING_TIME;

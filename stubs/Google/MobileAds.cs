@@ -6,7 +6,6 @@ namespace GoogleMobileAds.Api
 {
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize("Banner");
         public static readonly AdSize SmartBanner = new AdSize("SmartBanner");
 
         private readonly string name;
@@ -66,10 +65,6 @@ namespace GoogleMobileAds.Api
         {
             Debug.Log("Ads: banner " + adUnitId + " hidden");
         }
-
-        public void Destroy()
-        {
-        }
     }
 
     public class InterstitialAd
@@ -83,20 +78,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-        }
-
-        public bool IsLoaded()
-        {
-            return false;
-        }
-
-        public void Show()
-        {
-            Debug.Log("Ads: interstitial " + adUnitId + " shown (no ad here)");
-        }
-
-        public void Destroy()
-        {
+            Debug.Log("Ads: interstitial " + adUnitId + " requested (no ad here)");
         }
     }
 }
