@@ -10,10 +10,6 @@ namespace PirraGameModel
 	/// </summary>
 	public class BoardAnalyser {
 		private List<Card> boardCards;
-		public List<Card> BoardCards {
-			get { return boardCards; }
-			set { boardCards = value; }
-		}
 
 		private Dictionary<int, Variant> variants;
 
@@ -28,9 +24,6 @@ namespace PirraGameModel
 		/// </summary>
 		public void analyse() {
 			variants = new Dictionary<int, Variant>();
-			if (boardCards == null) {
-				return;
-			}
 
 			for (int value = GeneralFunctionsAndConstants.ACE; value <= GeneralFunctionsAndConstants.TEN; value++) {
 				// Only cards not above the value can be part of a set, which keeps the subsets few.

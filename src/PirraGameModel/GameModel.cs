@@ -227,7 +227,6 @@ namespace PirraGameModel
 			secondPlayer.Cards = new List<Card>();
 			secondPlayer.Accumulated = new List<Card>();
 			boardCards.Clear();
-			analyser.BoardCards = boardCards;
 			analyser.analyse();
 			lastTaker = null;
 		}
