@@ -39,14 +39,6 @@ namespace UnityEngine
         {
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-
-        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-
-        public static Vector3 operator *(Vector3 v, float f) => new Vector3(v.x * f, v.y * f, v.z * f);
-
-        public static Vector3 operator *(float f, Vector3 v) => v * f;
-
         public override string ToString() => "(" + Num.Format(x) + ", " + Num.Format(y) + ", " + Num.Format(z) + ")";
     }
 
@@ -97,13 +89,12 @@ namespace UnityEngine
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
 
         // The name of a standard colour, else its four values.
         public override string ToString()
         {
-            string[] names = { "white", "clear", "yellow", "black", "gray" };
-            Color[] colors = { white, clear, yellow, black, gray };
+            string[] names = { "white", "clear", "yellow", "black" };
+            Color[] colors = { white, clear, yellow, black };
             for (int i = 0; i < names.Length; i++)
             {
                 Color c = colors[i];
