@@ -168,6 +168,28 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
         }
     }
 
+    public void OnServerDatasFailed(NetworkMessage msg)
+    {
+        Debug.Log("OnServerDatasFailed");
+        isGettindDataFromTheServer = false;
+        client.Shutdown();
+        client = null;
+
+        if (isLast)
+        {
+            isLast = false;
+            serverIndex = 0;
+            if (Listener != null)
+            {
+                Listener.Discovered(discoveredGames);
+            }
+        }
+        else
+        {
+            getDataFromAllServers();
+        }
+    }
+
     public string getClientName()
     {
         return SystemInfo.deviceModel;
@@ -252,9 +274,14 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     {
         if (!isGettindDataFromTheServer && serverIndex < ips.Count)
         {
+            if (serverIndex == 0)
+            {
+                discoveredGames.Clear();
+            }
             isLast = serverIndex == ips.Count - 1;
             client = new NetworkClient();
             client.RegisterHandler(MsgType.Connect, OnConnected);
+            client.RegisterHandler(MsgType.Disconnect, OnServerDatasFailed);
             client.RegisterHandler(RECEIVER_SERVER_DATAS, OnReceiveServerDatas);
             client.Connect(ips[serverIndex], PNetworkManager.PORT);
             isGettindDataFromTheServer = true;
@@ -265,6 +292,9 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     public void SendRequestForConnection(string ip)
     {
         Debug.Log("setConnection()");
+        StopClient();
+        isGettindDataFromTheServer = false;
+        serverIndex = 0;
         client = new NetworkClient();
         client.RegisterHandler(MsgType.Connect, OnConnected);
         client.RegisterHandler(RECEIVE_CONNECTION_REQUESTS_RESULT, OnReceiveConnectionRequestResult);

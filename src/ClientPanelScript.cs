@@ -17,7 +17,7 @@ public class ClientPanelScript : MonoBehaviour
         Texture2D avatar = image.sprite.texture;
 
 
-        if (Social.localUser.authenticated)
+        if (Social.localUser.authenticated && Social.localUser.image != null)
         {
             avatar = Social.localUser.image;
         }

@@ -110,7 +110,7 @@ public class MarchMessage: MessageBase
         CardId = reader.ReadString();
 
         string vChainId = reader.ReadString();
-        string[] vIds = vChainId.Split(' ');
+        string[] vIds = vChainId.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
         variant.Clear();
         foreach (string vid in vIds)
@@ -165,7 +165,7 @@ public class CrupierDistributionMessage : MessageBase
 
     public List<string> parseToList(string cardIdSeq)
     {
-        string[] ids = cardIdSeq.Split(' ');
+        string[] ids = cardIdSeq.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         List<string> result = new List<string>();
 
         foreach (string id in ids)

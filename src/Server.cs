@@ -18,6 +18,7 @@ public class Server : MonoBehaviour
 
     private PNetworkDiscovery discovery;
     private int connId = -1;
+    private bool connectionAllowed;
 
     public PNetworkDiscovery Discovery {
         get { return discovery; }
@@ -43,6 +44,10 @@ public class Server : MonoBehaviour
     public void ConnectionRequest(NetworkMessage msg)
     {
         Debug.Log("ConnectionRequest");
+        if (connectionAllowed)
+        {
+            return;
+        }
 
         connId = msg.conn.connectionId;
 
@@ -79,6 +84,7 @@ public class Server : MonoBehaviour
         access.PartyType = PlayerPrefs.GetInt(GeneralFunctionsAndConstants.PARTY_TYPE_KEY);
 
         NetworkServer.SendToClient(connId, Client.RECEIVE_CONNECTION_REQUESTS_RESULT, access);
+        connectionAllowed = true;
         
         discovery.StopBroadcast();
     }

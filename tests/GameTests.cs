@@ -117,7 +117,14 @@ namespace Game.Tests
             Load("Game");
             GameScript game = Game();
             GameModel model = Model(game);
-            game.Discovered(new List<DiscoveredGame>());
+            // A later scan round replaces the found games shown.
+            DiscoveredGame found = new DiscoveredGame { Name = "Host", Ip = "127.0.0.1", Texture = new Texture2D(100, 100) };
+            game.Discovered(new List<DiscoveredGame> { found });
+            GameObject shown = Engine.Find("CircleImage");
+            game.Discovered(new List<DiscoveredGame> { found });
+            Run(0.05);
+            Assert.True(shown == null);
+            Assert.NotNull(Engine.Find("CircleImage"));
             game.clicked("127.0.0.1", "Host");
             game.ServerAllowed(GeneralFunctionsAndConstants.SMALL_PARTY);
             game.ServerDistributed(

@@ -239,5 +239,26 @@ namespace Game.Tests
 			model.march(GeneralFunctionsAndConstants.ENEMY_MARCH, card.Id, variant);
 			Assert.Equal(new[] { "spades_5", "hearts_queen", "hearts_jack" }, model.BoardCards.Select(c => c.Id));
 		}
+
+		[Fact]
+		public void BotLaysItsBestCardWhenNoMoveScoresAboveZero()
+		{
+			var model = ModelWithBoard("spades_king");
+			model.SecondPlayer.Cards.AddRange(Cards("clubs_2", "clubs_3"));
+			model.FirstPlayer.Cards.AddRange(Cards("hearts_8"));
+			Assert.Equal("clubs_3", Bot(model, GeneralFunctionsAndConstants.NORMAL, out var variant).Id);
+			Assert.Null(variant);
+		}
+
+		[Fact]
+		public void BotValuesTakingAClubAboveALongerCaptureWithoutClubs()
+		{
+			var model = ModelWithBoard("clubs_king", "hearts_ace", "spades_ace", "diamonds_ace", "spades_3", "hearts_4");
+			model.SecondPlayer.Cards.AddRange(Cards("hearts_10", "hearts_king"));
+			model.FirstPlayer.Cards.AddRange(Cards("hearts_8"));
+			var card = Bot(model, GeneralFunctionsAndConstants.NORMAL, out var variant);
+			Assert.Equal("hearts_king", card.Id);
+			Assert.Equal("clubs_king", Key(variant));
+		}
 	}
 }

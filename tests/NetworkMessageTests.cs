@@ -18,7 +18,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MarchWithVariantKeepsCardAndVariantIdsWithTrailingEmptyEntry()
+        public void MarchWithVariantKeepsCardAndVariantIds()
         {
             MarchMessage sent = new MarchMessage();
             sent.CardId = "hearts_7";
@@ -27,11 +27,11 @@ namespace Game.Tests
             MarchMessage received = Transfer<MarchMessage>(sent);
 
             Assert.Equal("hearts_7", received.CardId);
-            Assert.Equal(new List<string> { "clubs_3", "spades_4", "" }, received.variant);
+            Assert.Equal(new List<string> { "clubs_3", "spades_4" }, received.variant);
         }
 
         [Fact]
-        public void MarchWithoutVariantReadsOneEmptyEntry()
+        public void MarchWithoutVariantArrivesEmpty()
         {
             MarchMessage sent = new MarchMessage();
             sent.CardId = "diamonds_king";
@@ -39,11 +39,11 @@ namespace Game.Tests
             MarchMessage received = Transfer<MarchMessage>(sent);
 
             Assert.Equal("diamonds_king", received.CardId);
-            Assert.Equal(new List<string> { "" }, received.variant);
+            Assert.Empty(received.variant);
         }
 
         [Fact]
-        public void CrupierDistributionKeepsBothHandsWithTrailingEmptyEntry()
+        public void CrupierDistributionKeepsBothHands()
         {
             CrupierDistributionMessage sent = new CrupierDistributionMessage();
             sent.firstPlayerCards = new List<string> { "clubs_2", "diamonds_10", "spades_ace" };
@@ -51,8 +51,8 @@ namespace Game.Tests
 
             CrupierDistributionMessage received = Transfer<CrupierDistributionMessage>(sent);
 
-            Assert.Equal(new List<string> { "clubs_2", "diamonds_10", "spades_ace", "" }, received.firstPlayerCards);
-            Assert.Equal(new List<string> { "hearts_queen", "" }, received.secondPlayerCards);
+            Assert.Equal(new List<string> { "clubs_2", "diamonds_10", "spades_ace" }, received.firstPlayerCards);
+            Assert.Equal(new List<string> { "hearts_queen" }, received.secondPlayerCards);
         }
 
         [Fact]

@@ -81,6 +81,7 @@ namespace Game.Tests
             joiner.Discovery = joinerObject.AddComponent<PNetworkDiscovery>();
             Joiner events = new Joiner();
             joiner.Listener = events;
+            NetworkClient other = new NetworkClient();
             try
             {
                 Run(0.05);
@@ -101,10 +102,15 @@ namespace Game.Tests
                 Wait(() => events.Allowed, 2, "ServerAllowed");
 
                 Wait(() => events.First != null, 5, "the deal sent to the joiner");
-                // The project's list format ends with an empty entry, which matches no card.
-                Assert.Equal(Ids(host.FirstPlayer.Cards), events.First.Where(id => id != ""));
-                Assert.Equal(Ids(host.SecondPlayer.Cards), events.Second.Where(id => id != ""));
+                Assert.Equal(Ids(host.FirstPlayer.Cards), events.First);
+                Assert.Equal(Ids(host.SecondPlayer.Cards), events.Second);
                 Assert.Equal(6, host.SecondPlayer.Cards.Count);
+
+                // A second device asking to join the running game gets no dialog and takes no move.
+                other.RegisterHandler(MsgType.Connect, m => other.Send(Server.CONNECTION_REQUEST, new ConnectionRequest { Name = "Other", Image = face.EncodeToPNG() }));
+                other.Connect(found.Ip, PNetworkManager.PORT);
+                Run(0.5);
+                Assert.Null(Engine.Find("ConnectionRequestDialog"));
 
                 string hostCard = host.FirstPlayer.Cards[0].Id;
                 Wait(() => Enabled(hostCard), 5, "the host's turn");
@@ -129,12 +135,60 @@ namespace Game.Tests
             {
                 // Ports free for what runs next even when a step above failed.
                 NetworkServer.Shutdown();
+                other.Shutdown();
                 joiner.StopClient();
                 joiner.StopBroadcasting();
                 Object.Destroy(joinerObject);
                 Engine.Tick(0.01f);
             }
             Assert.True(UdpPortFree(47777), "the discovery port is free");
+            AssertNoErrors();
+        }
+
+        // The joining side asks each found address for its game in turn, 3 s after the last was found.
+        [Fact]
+        public void ScanPassesARefusedAddressListsEachGameOnceAndATapEndsAnOpenQuery()
+        {
+            GameObject joinerObject = new GameObject("Joiner");
+            Client joiner = joinerObject.AddComponent<Client>();
+            joiner.Discovery = joinerObject.AddComponent<PNetworkDiscovery>();
+            Joiner events = new Joiner();
+            joiner.Listener = events;
+            Server server = joinerObject.AddComponent<Server>();
+            server.Discovery = joiner.Discovery;
+            try
+            {
+                Run(0.05);
+                joiner.OnNetworkDiscovered("127.0.0.2");
+                Wait(() => events.Found != null, 5, "the end of a round where nothing listens");
+                Assert.Empty(events.Found);
+
+                server.StartServer();
+                joiner.OnNetworkDiscovered("127.0.0.1");
+                Wait(() => events.Found.Count == 2, 5, "the second round");
+                joiner.OnNetworkDiscovered("127.0.0.3");
+                Wait(() => events.Found.Count != 2, 5, "the third round");
+                Assert.Equal(new[] { "127.0.0.2", "127.0.0.1", "127.0.0.3" }, events.Found.Select(g => g.Ip));
+
+                // A tap while a scan query waits for its answer; the late answer leaves the new connection alone.
+                NetworkMessage query = null;
+                NetworkServer.RegisterHandler(Server.GET_SERVER_DATAS, m => query = m);
+                joiner.OnNetworkDiscovered("127.0.0.4");
+                Wait(() => query != null, 5, "a scan query");
+                joiner.SendRequestForConnection("127.0.0.1");
+                Run(0.3);
+                server.GetServerDatas(query);
+                Run(0.3);
+                server.AllowConnection();
+                Wait(() => events.Allowed, 2, "ServerAllowed");
+            }
+            finally
+            {
+                NetworkServer.Shutdown();
+                joiner.StopClient();
+                Object.Destroy(joinerObject);
+                Engine.Tick(0.01f);
+            }
             AssertNoErrors();
         }
     }

@@ -430,6 +430,11 @@ namespace PirraGameController
 		private void displayDiscoveredServers(){
 			Debug.Log ("displayDiscoveredServers: "+discoveredGames.Count);
 			int i = 0;
+			if (ipObjects != null) {
+				foreach (GameObject go in ipObjects) {
+					Destroy (go);
+				}
+			}
 			ipObjects = new List<GameObject> ();
 			foreach(DiscoveredGame dg in discoveredGames){
 				Debug.Log ("go: " + dg.Ip);

@@ -193,9 +193,8 @@ namespace PirraGameModel {
 				}
 			}
 
-			// Only a strictly greater score wins, so ties keep the earliest pair. If no score
-			// exceeds 0, botCards[0] is returned and outVariant keeps whatever the caller passed.
-			int priorityMax = 0;
+			// Only a strictly greater score wins, so ties keep the earliest pair.
+			int priorityMax = int.MinValue;
 			Card cardMax = botCards[0];
 			foreach (var card in bpis)
 			{
@@ -451,7 +450,7 @@ namespace PirraGameModel {
 					}
 				}
 
-				if (botCards.Count >= 2) {
+				if (boardCards.Count >= 2) {
 					// Subsets of the board together with the laid card are checked against values
 					// in the enemy's hand.
 					List<Card> cards = new List<Card>();
@@ -472,7 +471,6 @@ namespace PirraGameModel {
 							foreach (Card c in dss) {
 								sum += c.Value;
 							}
-							sum = sum + sum + card.Value;
 							if (sum <= 10) {
 								foreach (Card endc in enemyCards) {
 									if (endc.Value == sum) {
@@ -547,21 +545,20 @@ namespace PirraGameModel {
 		}
 
 		/// <summary>
-		/// Returns 0 when the played card is not a club and the variant holds only clubs or
-		/// nothing.
+		/// Returns 0 when neither the played card nor the variant holds a club.
 		/// </summary>
 		public static int clubsPresentVoter(Card card, List<Card> variant, List<Card> boardCards, int difficulty, int partyType, Result botResult, Result enemyResult, List<Card> botAccumulatedCards, List<Card> enemyAccumulatedCards, List<Card> enemyCards, List<Card> botCards, bool forClubs) {
 			if (variant == null) {
 				return 0;
 			}
-			var containsOtherCards = false;
+			var containsClubs = false;
 			foreach (Card c in variant) {
-				if (c.Type != CLUBS) {
-					containsOtherCards = true;
+				if (c.Type == CLUBS) {
+					containsClubs = true;
 					break;
 				}
 			}
-			if (card.Type != CLUBS && !containsOtherCards) {
+			if (card.Type != CLUBS && !containsClubs) {
 				return 0;
 			}
 
@@ -601,16 +598,16 @@ namespace PirraGameModel {
 					result = priorityForCard * CLUB_CARD_PRIORITY;
 				}
 
-				if(partyType == NORMAL || partyType == HARD) {
+				if(difficulty == NORMAL || difficulty == HARD) {
 					int priorityColour = 1;
 					priorityColour += variant.Count;
 					result += priorityColour * SIMPLE_CARD_PRIORITY;
 				}
 
 
-				if(partyType == HARD) {
+				if(difficulty == HARD) {
 
-					var partyTypePoints = (partyType == SMALL_PARTY) ? SMALL_PARTY : BIG_PARTY;
+					var partyTypePoints = (partyType == BIG_PARTY) ? 21 : 11;
 					var oneCricleLeftToPriority = partyTypePoints - botResult.getCurrentPoint() == 1;
 					// посчитать количество всех клубов с учётом карты, варианта и колоды
 					int itsAccumulatedClubCount = 0;

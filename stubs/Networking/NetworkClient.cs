@@ -20,7 +20,8 @@ namespace UnityEngine.Networking
             handlers[msgType] = handler;
         }
 
-        // Connects in the background; once connected the MsgType.Connect handler gets a message.
+        // Connects in the background; once connected the MsgType.Connect handler gets a message. A failed
+        // connect, or a connection closed by the other end, gives the MsgType.Disconnect handler one.
         public void Connect(string ip, int port)
         {
             Thread thread = new Thread(() => ConnectNow(ip, port));
@@ -42,6 +43,7 @@ namespace UnityEngine.Networking
                         return;
                     }
                     connection = new NetworkConnection(Interlocked.Increment(ref nextId), socket, handlers);
+                    connection.onClosed = conn => NetworkLoop.Enqueue(conn, MsgType.Disconnect, new byte[0]);
                     NetworkLoop.Enqueue(connection, MsgType.Connect, new byte[0]);
                     connection.StartReading();
                 }
@@ -50,6 +52,14 @@ namespace UnityEngine.Networking
             {
                 socket.Close();
                 Debug.Log("NetworkClient: could not connect to " + ip + ":" + port + ": " + e.Message);
+                NetworkLoop.Enqueue(() =>
+                {
+                    NetworkMessageDelegate handler;
+                    if (handlers.TryGetValue(MsgType.Disconnect, out handler))
+                    {
+                        handler(new NetworkMessage());
+                    }
+                });
             }
         }
 

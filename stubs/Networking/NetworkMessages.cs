@@ -10,6 +10,7 @@ namespace UnityEngine.Networking
     public class MsgType
     {
         public const short Connect = 32;
+        public const short Disconnect = 33;
     }
 
     public class MessageBase
