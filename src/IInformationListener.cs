@@ -3,6 +3,6 @@
 /// </summary>
 public interface IInformationListener {
 	void OnSuccessButtonClicked ();
-	void OnOnUnsuccessButtonClicked ();
+	void OnUnsuccessButtonClicked ();
 	void OnClose();
 }

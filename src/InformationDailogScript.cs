@@ -52,7 +52,7 @@ public class InformationDailogScript : MonoBehaviour
     {
         if (listener != null)
         {
-            listener.OnOnUnsuccessButtonClicked();
+            listener.OnUnsuccessButtonClicked();
         }
     }
 

@@ -202,7 +202,7 @@ public class MenuController : MonoBehaviour, IInformationListener, OnAuthSuccess
         Application.Quit();
     }
 
-    public void OnOnUnsuccessButtonClicked()
+    public void OnUnsuccessButtonClicked()
     {
         HideExitDialog();
     }

@@ -251,7 +251,7 @@ namespace PirraGameController
 			backToMenu ();
 		}
 
-		public void OnOnUnsuccessButtonClicked ()
+		public void OnUnsuccessButtonClicked ()
 		{
 			if (exitDialog != null) {
 				exitDialog.GetComponent<InformationDailogScript> ().Close ();
