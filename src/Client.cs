@@ -17,7 +17,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     private PNetworkDiscovery discovery;
 
     private List<string> ips;
-    private bool isGettindDataFromTheServer;
+    private bool isGettingDataFromTheServer;
     private bool isLast;
     private int serverIndex;
 
@@ -116,7 +116,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
 
         discoveredGames.Add(discGame);
 
-        isGettindDataFromTheServer = false;
+        isGettingDataFromTheServer = false;
         client.Shutdown();
         client = null;
 
@@ -171,7 +171,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     public void OnServerDatasFailed(NetworkMessage msg)
     {
         Debug.Log("OnServerDatasFailed");
-        isGettindDataFromTheServer = false;
+        isGettingDataFromTheServer = false;
         client.Shutdown();
         client = null;
 
@@ -240,11 +240,9 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     {
         CrupierDistributionMessage cdm = msg.ReadMessage<CrupierDistributionMessage>();
 
-        List<String> firstlist = cdm.firstPlayerCards;
-        List<String> secondlist = cdm.secondPlayerCards;
         if (Listener != null)
         {
-            Listener.ServerDistributed(firstlist, secondlist);
+            Listener.ServerDistributed(cdm.firstPlayerCards, cdm.secondPlayerCards);
         }
 
     }
@@ -272,7 +270,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
 
     void getDataFromAllServers()
     {
-        if (!isGettindDataFromTheServer && serverIndex < ips.Count)
+        if (!isGettingDataFromTheServer && serverIndex < ips.Count)
         {
             if (serverIndex == 0)
             {
@@ -284,7 +282,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
             client.RegisterHandler(MsgType.Disconnect, OnServerDatasFailed);
             client.RegisterHandler(RECEIVER_SERVER_DATAS, OnReceiveServerDatas);
             client.Connect(ips[serverIndex], PNetworkManager.PORT);
-            isGettindDataFromTheServer = true;
+            isGettingDataFromTheServer = true;
             serverIndex++;
         }
     }
@@ -293,7 +291,7 @@ public class Client : MonoBehaviour, PNetworkDiscoveryListener
     {
         Debug.Log("setConnection()");
         StopClient();
-        isGettindDataFromTheServer = false;
+        isGettingDataFromTheServer = false;
         serverIndex = 0;
         client = new NetworkClient();
         client.RegisterHandler(MsgType.Connect, OnConnected);
