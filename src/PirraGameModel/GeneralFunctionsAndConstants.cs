@@ -83,11 +83,11 @@ namespace PirraGameModel {
 		public static List<Card> generateDeck ()
 		{
 			List<Card> ret = new List<Card>();
-			String s1 = "spades";
-			String s2 = "hearts";
-			String s3 = "clubs";
-			String s4 = "diamonds";
-			String[] vs = new String[] {
+			String spades = "spades";
+			String hearts = "hearts";
+			String clubs = "clubs";
+			String diamonds = "diamonds";
+			String[] valueNames = new String[] {
 				"ace", "2", "3", "4",
 				"5", "6", "7", "8",
 				"9", "10", "jack", "queen",
@@ -95,42 +95,42 @@ namespace PirraGameModel {
 			};
 			// The order here only sets list order. Ids come from the switch on the code, not from
 			// this index.
-			int[] t = new int[] {
+			int[] types = new int[] {
 				SPADES, HEARTS, DIAMONDS, CLUBS
 			};
-			// Parallel to vs: the same index j gives the numeric value and its id text.
-			int[] v = new int[] {
+			// Parallel to valueNames: the same index j gives the numeric value and its id text.
+			int[] values = new int[] {
 				ACE, TWO, THREE, FOUR,
 				FIVE, SIX, SEVEN, EIGHT,
 				NINE, TEN, JACK, QUEEN,
 				KING
 			};
-			for (int i = 0; i < t.Length; i++)
-				for (int j = 0; j < v.Length; j++)
+			for (int i = 0; i < types.Length; i++)
+				for (int j = 0; j < values.Length; j++)
 				{
 					Card card = new Card();
-					card.Type = t[i];
-					card.Value = v[j];
+					card.Type = types[i];
+					card.Value = values[j];
 
-					String valueStr = vs[j];
+					String valueStr = valueNames[j];
 					String typeStr = String.Empty;
 					String cardId = string.Empty;
 					// Case labels must be constants and these fields are plain static ints, so the
 					// labels repeat 100 to 103. They must follow SPADES to DIAMONDS if those
 					// change.
-					switch (t[i])
+					switch (types[i])
 					{
 					case 100:
-						cardId = s1 + "_" + valueStr;
+						cardId = spades + "_" + valueStr;
 						break;
 					case 101:
-						cardId = s2 + "_" + valueStr;
+						cardId = hearts + "_" + valueStr;
 						break;
 					case 102:
-						cardId = s3 + "_" + valueStr;
+						cardId = clubs + "_" + valueStr;
 						break;
 					case 103:
-						cardId = s4 + "_" + valueStr;
+						cardId = diamonds + "_" + valueStr;
 						break;
 					}
 					card.Id = cardId;
@@ -154,7 +154,7 @@ namespace PirraGameModel {
 			analyser.analyse();
 			for (int i = 0; i < botCards.Count; i++)
 			{
-				List<Card> card;
+				List<Card> variant;
 				// Variants are looked up by value, so two hand cards of the same value get the
 				// same variant set.
 				var original = analyser.getOrigVariant(botCards[i].Value);
@@ -162,28 +162,28 @@ namespace PirraGameModel {
 					var variants = original.Variants;
 					foreach (var pair in variants)
 					{
-						card = pair.Value;
+						variant = pair.Value;
 
-						var priority = twoPointPresentVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-						priority +=  clubsPresentVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-						priority +=  cardCountVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-						priority +=  noCardVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+						var priority = twoPointPresentVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+						priority +=  clubsPresentVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+						priority +=  cardCountVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+						priority +=  noCardVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
 
 						BotPrioritiesIndex bpi = new BotPrioritiesIndex();
 						bpi.Card = botCards[i];
 						bpi.Priority = priority;
-						bpi.Variant = card;
+						bpi.Variant = variant;
 						bpis.Add(bpi);
 					}
 				} else {
 					// With no variant, the card is scored against an empty list so that only
 					// noCardVoter contributes. The stored Variant is null.
-					card = new List<Card> ();
+					variant = new List<Card> ();
 
-					var priority = twoPointPresentVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-					priority +=  clubsPresentVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-					priority +=  cardCountVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
-					priority +=  noCardVoter(botCards[i], card, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+					var priority = twoPointPresentVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+					priority +=  clubsPresentVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+					priority +=  cardCountVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
+					priority +=  noCardVoter(botCards[i], variant, boardCards, botDifficulty, partyType, botResult, enemyResult, botAccumulatedCards, enemyAccumulatedCards, enemyCards, botCards, forClubs);
 
 					BotPrioritiesIndex bpi = new BotPrioritiesIndex();
 					bpi.Card = botCards[i];
@@ -196,14 +196,14 @@ namespace PirraGameModel {
 			// Only a strictly greater score wins, so ties keep the earliest pair.
 			int priorityMax = int.MinValue;
 			Card cardMax = botCards[0];
-			foreach (var card in bpis)
+			foreach (var bpi in bpis)
 			{
-				if (card.Priority > priorityMax)
+				if (bpi.Priority > priorityMax)
 				{
-					priorityMax = card.Priority;
-					cardMax = card.Card;
+					priorityMax = bpi.Priority;
+					cardMax = bpi.Card;
 
-					outVariant = card.Variant;
+					outVariant = bpi.Variant;
 				}
 			}
 
@@ -328,17 +328,17 @@ namespace PirraGameModel {
 						}
 					}
 					if (hasTenDiamond && hasTwoClub) {
-						bool hasedUsTwoClub = false;
-						bool hasedUsTenDiamond = false;
+						bool enemyHasTwo = false;
+						bool enemyHasTen = false;
 						foreach(Card enemyCard in enemyCards) {
 							if (enemyCard.Value == TWO) {
-								hasedUsTwoClub = true;
+								enemyHasTwo = true;
 							}
 							if (enemyCard.Value == TEN) {
-								hasedUsTenDiamond = true;
+								enemyHasTen = true;
 							}
 
-							if (hasedUsTenDiamond && hasedUsTwoClub) {
+							if (enemyHasTen && enemyHasTwo) {
 								bool hasTwoClubs = false;
 								foreach (Card vc in variant) {
 									if (vc.Type == CLUBS && vc.Value == TWO) {
@@ -349,7 +349,7 @@ namespace PirraGameModel {
 								if (card.Value == TWO || hasTwoClubs) {
 									result += POINT_CARD_PRIORITY;
 								}
-							} else if (hasedUsTwoClub) {
+							} else if (enemyHasTwo) {
 								bool hasTwoClubs = false;
 								foreach (Card vc in variant) {
 									if (vc.Type == CLUBS && vc.Value == TWO) {
@@ -360,7 +360,7 @@ namespace PirraGameModel {
 								if (card.Value == TWO || hasTwoClubs) {
 									result += POINT_CARD_PRIORITY;
 								}
-							} else if(hasedUsTenDiamond) {
+							} else if(enemyHasTen) {
 								if (card.Value == TEN) {
 									result += POINT_CARD_PRIORITY;
 								}
@@ -383,14 +383,14 @@ namespace PirraGameModel {
 					// если есть таже ток 10 бубей
 					// если считаем что враг готов прикрыть	десятку	 
 					if(hasTenDiamond) {
-						bool hasedUsTenDiamond = false;
+						bool enemyHasTen = false;
 						foreach(Card enemyCard in enemyCards) {
 							if (enemyCard.Value == TEN) {
-								hasedUsTenDiamond = true;
+								enemyHasTen = true;
 								break;
 							}
 						}
-						if (card.Value == TEN || hasedUsTenDiamond) {
+						if (card.Value == TEN || enemyHasTen) {
 							result += POINT_CARD_PRIORITY;
 						}
 					}
@@ -608,7 +608,7 @@ namespace PirraGameModel {
 				if(difficulty == HARD) {
 
 					var partyTypePoints = (partyType == BIG_PARTY) ? 21 : 11;
-					var oneCricleLeftToPriority = partyTypePoints - botResult.getCurrentPoint() == 1;
+					var onePointLeftToWin = partyTypePoints - botResult.getCurrentPoint() == 1;
 					// посчитать количество всех клубов с учётом карты, варианта и колоды
 					int itsAccumulatedClubCount = 0;
 					if (card.Type == CLUBS) {
@@ -626,7 +626,7 @@ namespace PirraGameModel {
 					}
 					int itsAccumulatedCardCount = botAccumulatedCards.Count + variant.Count + 1;
 
-					if ((oneCricleLeftToPriority && itsAccumulatedClubCount > 6) || (itsAccumulatedClubCount > 6 && itsAccumulatedCardCount < 27)) {
+					if ((onePointLeftToWin && itsAccumulatedClubCount > 6) || (itsAccumulatedClubCount > 6 && itsAccumulatedCardCount < 27)) {
 						result += HARD_HINT_PRIORITY;
 					}
 				}
