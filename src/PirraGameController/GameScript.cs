@@ -215,11 +215,11 @@ namespace PirraGameController
 
 		public void ClientMarched (string CardId, List<string> variant)
 		{
-			List<Card> VARIANT = new List<Card> ();
+			List<Card> variantCards = new List<Card> ();
 			foreach (string id in variant) {
 				foreach (Card c in model.BoardCards) {
 					if (c.Id == id) {
-						VARIANT.Add (c);
+						variantCards.Add (c);
 					}
 				}
 			
@@ -230,9 +230,9 @@ namespace PirraGameController
 					card = c;
 				}
 			}
-			model.march (GeneralFunctionsAndConstants.ENEMY_MARCH, CardId, VARIANT);
+			model.march (GeneralFunctionsAndConstants.ENEMY_MARCH, CardId, variantCards);
 
-			handleSecondPlayerMarch(card, VARIANT);
+			handleSecondPlayerMarch(card, variantCards);
 
 		}
 
@@ -369,11 +369,11 @@ namespace PirraGameController
 		public void ServerMarched (string CardId, List<string> variant)
 		{
 			state = GAMING_TIME;
-			List<Card> VARIANT = new List<Card> ();
+			List<Card> variantCards = new List<Card> ();
 			foreach (string id in variant) {
 				foreach (Card c in model.BoardCards) {
 					if (c.Id == id) {
-						VARIANT.Add (c);
+						variantCards.Add (c);
 					}
 				}
 			}
@@ -383,9 +383,9 @@ namespace PirraGameController
 					card = c;
 				}
 			}
-			model.march (GeneralFunctionsAndConstants.ENEMY_MARCH, CardId, VARIANT);
+			model.march (GeneralFunctionsAndConstants.ENEMY_MARCH, CardId, variantCards);
 
-			handleSecondPlayerMarch(card, VARIANT);
+			handleSecondPlayerMarch(card, variantCards);
 		}
 
 
@@ -445,11 +445,9 @@ namespace PirraGameController
 				script.setName (dg.Name);
 				script.setTexture (dg.Texture);
 				go.transform.localScale = new Vector3 (go.transform.localScale.x * 0.7f, go.transform.localScale.y * 0.7f, go.transform.localScale.z);
-				RectTransform goRect = gameObject.GetComponent<RectTransform>();
-				float a = wifiConnectionMode.GetComponent<RectTransform>().rect.width;
-				float b = wifiConnectionMode.GetComponent<RectTransform>().rect.height;
-				float c = go.GetComponent<Renderer>().bounds.size.x/2f;
-				Debug.Log (a+" "+c);
+				float panelWidth = wifiConnectionMode.GetComponent<RectTransform>().rect.width;
+				float halfWidth = go.GetComponent<Renderer>().bounds.size.x/2f;
+				Debug.Log (panelWidth+" "+halfWidth);
 				float x,y;
 				float z = -5f;
 				x = UnityEngine.Random.Range (60, 110);
@@ -585,15 +583,15 @@ namespace PirraGameController
 		//generate deck of cards
 		private void initResources(){
 			resources.Clear ();
-			List<Card> x = GeneralFunctionsAndConstants.generateDeck ();
-			foreach (Card va in x) {
-					GameObject card = Instantiate (Resources.Load (va.Id)) as GameObject;
+			List<Card> deckCards = GeneralFunctionsAndConstants.generateDeck ();
+			foreach (Card deckCard in deckCards) {
+					GameObject card = Instantiate (Resources.Load (deckCard.Id)) as GameObject;
 					CardScript script = card.GetComponent<CardScript> ();
 					script.close ();
 					script.Listener = this;
-					script.Card = va;
+					script.Card = deckCard;
 					script.disable ();
-					card.transform.position = new Vector3 (-510, 0, 80 - x.IndexOf (va));
+					card.transform.position = new Vector3 (-510, 0, 80 - deckCards.IndexOf (deckCard));
 					resources.Add (card);
 			}
 			 
@@ -656,7 +654,7 @@ namespace PirraGameController
 				}
 			} 
 		
-			if (model.PlayerType==GeneralFunctionsAndConstants.SINGLE && (model.SecondPlayer.Cards.Count != 0) && model.PlayerType == GeneralFunctionsAndConstants.SINGLE && march == GeneralFunctionsAndConstants.ENEMY_MARCH && !distributionProcess) {
+			if (model.PlayerType==GeneralFunctionsAndConstants.SINGLE && (model.SecondPlayer.Cards.Count != 0) && march == GeneralFunctionsAndConstants.ENEMY_MARCH && !distributionProcess) {
 					variant = null;
 
 					Card card = GeneralFunctionsAndConstants.doBotMarch (model.BotType,model.BoardCards, model.PartyType, model.SecondPlayerResult, model.FirstPlayerResult,
@@ -1292,7 +1290,7 @@ namespace PirraGameController
 
 			float spanAngle = 18;
 			if (isBottomCards) {
-				float angleInRad = spanAngle / (size - 1);
+				float angleStep = spanAngle / (size - 1);
 				float cardsRadius;
 				float centerX, centerY;
 				
@@ -1313,13 +1311,13 @@ namespace PirraGameController
 						for (int i = 0; i < size; i++) {
 								PositionData position = new PositionData ();
 								position.Angle = 0;
-								position.X = centerX + cardsRadius * sinDeg (i * angleInRad - spanAngle / 2);
-								position.Y = centerY + cardsRadius * cosDeg (i * angleInRad - spanAngle / 2) - cardHeight / 2;					
+								position.X = centerX + cardsRadius * sinDeg (i * angleStep - spanAngle / 2);
+								position.Y = centerY + cardsRadius * cosDeg (i * angleStep - spanAngle / 2) - cardHeight / 2;					
 								data.Add (position);
 						}
 				}
 			} else {
-				float angleInRad = spanAngle / (size - 1);
+				float angleStep = spanAngle / (size - 1);
 				float cardsRadius;
 				float centerX, centerY;
 				
@@ -1340,8 +1338,8 @@ namespace PirraGameController
 						for (int i = 0; i < size; i++) {
 								PositionData position = new PositionData ();
 								position.Angle = 0;
-								position.X = centerX + cardsRadius * sinDeg (i * angleInRad - spanAngle / 2);
-								position.Y = centerY - cardsRadius * cosDeg (i * angleInRad - spanAngle / 2) + cardHeight / 2;					
+								position.X = centerX + cardsRadius * sinDeg (i * angleStep - spanAngle / 2);
+								position.Y = centerY - cardsRadius * cosDeg (i * angleStep - spanAngle / 2) + cardHeight / 2;					
 								data.Add (position);
 						}
 				}
