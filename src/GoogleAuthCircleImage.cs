@@ -29,8 +29,7 @@ public class GoogleAuthCircleImage : MonoBehaviour
     {
         if (Social.localUser.authenticated)
         {
-            Texture2D image = Social.localUser.image;
-            SetImage(image);
+            SetImage(Social.localUser.image);
             if (listener != null)
             {
                 listener.OnAuthSuccess(Social.localUser.userName);
@@ -38,8 +37,7 @@ public class GoogleAuthCircleImage : MonoBehaviour
         }
         else
         {
-            Texture2D image = GetComponent<SpriteRenderer>().sprite.texture;
-            SetImage(image);
+            SetImage(GetComponent<SpriteRenderer>().sprite.texture);
         }
     }
 
@@ -47,7 +45,7 @@ public class GoogleAuthCircleImage : MonoBehaviour
     {
         if (texture != null)
         {
-            Sprite sprite = Sprite.Create(CalculateTexture((int)texture.height, (int)texture.width, texture.width / 2, texture.width / 2, texture.height / 2, texture), new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            Sprite sprite = Sprite.Create(CalculateTexture(texture.height, texture.width, texture.width / 2, texture.width / 2, texture.height / 2, texture), new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             GetComponent<SpriteRenderer>().sprite = sprite;
         }
         else
@@ -88,7 +86,7 @@ public class GoogleAuthCircleImage : MonoBehaviour
 
     private Texture2D CalculateTexture(int h, int w, float r, float cx, float cy, Texture2D sourceTex)
     {
-        Texture2D destTex = new Texture2D((int)w, (int)h);
+        Texture2D destTex = new Texture2D(w, h);
         for (var x = (int)(cx - r); x < cx + r; ++x)
         {
             for (var y = (int)(cy - r); y < cy + r; ++y)
