@@ -121,7 +121,7 @@ public class MenuController : MonoBehaviour, IInformationListener, OnAuthSuccess
                     break;
                 case "Language":
 
-                    if (PlayerPrefs.GetString(PirraGameModel.GeneralFunctionsAndConstants.LANGUAGE_KEY) == "English")
+                    if (PlayerPrefs.GetString(PirraGameModel.GeneralFunctionsAndConstants.LANGUAGE_KEY) == PirraGameModel.GeneralFunctionsAndConstants.ENGLISH)
                     {
                         text.text = LanguageManager.Instance().getString("english");
                     }
